@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using MoneyMate2.Settings;
 using MoneyMate2.Settings.MateFileCommon;
@@ -37,6 +38,30 @@ namespace MateToText.Tests
                     "2025/12/31 True 食費 98765 ",
                 },
                 data.DayItem.Select(item => $"{item.Year}/{item.Month}/{item.Day} {item.IsExpense} {item.Category} {item.Amount} {item.Memo}"));
+        }
+
+        [Fact]
+        public void TryLoad_Layout1_ReadsTextAmountWithDotUnderCommaCulture()
+        {
+            byte[] file = Join(new byte[] { 0x6D, 0x41, 0x74, 0x45, 0x01, 0x01 },
+                Sized(3, Text("食費")), new byte[] { 0x02 }, Sized(3), new byte[] { 0x03, 1, 125, 1 },
+                Month(12, 3, Sized(3, new[] { Flag(31, true, 3), (byte)12 }, Text("1234.5"), new byte[] { 0, 0x80 })));
+            var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            culture.NumberFormat.NumberDecimalSeparator = ",";
+            culture.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo previous = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = culture;
+            try
+            {
+                var data = new MateFileData();
+
+                Assert.Equal(MateFileLoadInfoType.Correct, data.TryLoadMateFileAsync(Save(file)));
+                Assert.Equal(1234.5m, data.DayItem.Single().Amount);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = previous;
+            }
         }
 
         [Theory]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using MoneyMate2.Settings.MateFileCommon;
@@ -250,7 +251,7 @@ namespace MoneyMate2.Settings
                             // The low two bits choose how the amount is stored: 0 is UInt16, 1 is
                             // UInt32, 2 is UInt64, and 3 is a one-byte length followed by UTF-16
                             // text. The text form is parsed later by decimal.Parse using the
-                            // current culture.
+                            // invariant culture, so a dot is the decimal point on every machine.
                             switch (byteNum)
                             {
                                 case 0x00:
@@ -356,7 +357,7 @@ namespace MoneyMate2.Settings
                             dayItem.Day = day;
                             dayItem.IsExpense = isExpense;
                             dayItem.Category = categoryNamev2;
-                            dayItem.Amount = decimal.Parse(amount);
+                            dayItem.Amount = decimal.Parse(amount, CultureInfo.InvariantCulture);
                             dayItem.Memo = templateMemov2;
 
                             _DayItem.Add(dayItem);

@@ -229,25 +229,25 @@ namespace MoneyMate2.Settings
                             // This marks the last byte of the entry. The cursor sits just before
                             // the entry's first byte, so adding the entry length gives the end. An
                             // inline memo below runs up to this position.
-                            int categoryNamev1Size = mateFileBufferCut + dayInfoDataSize;
+                            int dayInfoBufferCutMax = mateFileBufferCut + dayInfoDataSize;
 
                             // 項目毎
-                            byte cbrat = mateFileBufferstock[++mateFileBufferCut];
+                            byte dayInfoIndexByte = mateFileBufferstock[++mateFileBufferCut];
 
                             // The flag byte is laid out as day in bits 3 to 7, giving 0 to 31,
                             // then bit 2 and bits 0 to 1. For example, 0x7D is 01111101, which
                             // means day 15, bit 2 set (income) and amount kind 1 (four bytes).
-                            day = cbrat >> 3;
+                            day = dayInfoIndexByte >> 3;
 
                             isExpense = false;
                             // A clear bit 2 means expense and a set bit means income.
-                            if ((cbrat & 0x04) == 0x00)
+                            if ((dayInfoIndexByte & 0x04) == 0x00)
                             {
                                 isExpense = true;
                             }
 
                             // 金額を取得する
-                            int byteNum = (cbrat & 0x03);
+                            int byteNum = (dayInfoIndexByte & 0x03);
                             // The low two bits choose how the amount is stored: 0 is UInt16, 1 is
                             // UInt32, 2 is UInt64, and 3 is a one-byte length followed by UTF-16
                             // text. The text form is parsed later by decimal.Parse using the
@@ -339,7 +339,7 @@ namespace MoneyMate2.Settings
                             {
                                 // If the end marker already equals the cursor, this length is zero
                                 // and the memo is an empty string.
-                                int templateMemov2Length = categoryNamev1Size - mateFileBufferCut;
+                                int templateMemov2Length = dayInfoBufferCutMax - mateFileBufferCut;
 
                                 byteBuffer = new byte[templateMemov2Length];
                                 for (int j = 0; j < templateMemov2Length; ++j)

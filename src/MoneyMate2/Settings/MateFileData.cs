@@ -184,11 +184,11 @@ namespace MoneyMate2.Settings
                 int day;
                 bool isExpense;
                 string amount;
-                int categoryNamev1BufferLength;
-                int categoryNamev2i;
-                string categoryNamev2;
-                int templateMemov2i;
-                string templateMemov2;
+                int textBufferLength;
+                int categoryIndex;
+                string category;
+                int memoIndex;
+                string memo;
                 DayItemInfoNotify dayItem;
 
                 // 年分カウントする
@@ -279,14 +279,14 @@ namespace MoneyMate2.Settings
                                     amount = BitConverter.ToUInt64(byteBuffer, 0).ToString();
                                     break;
                                 case 0x03:
-                                    categoryNamev1BufferLength = mateFileBufferstock[++mateFileBufferCut];
+                                    textBufferLength = mateFileBufferstock[++mateFileBufferCut];
 
-                                    byteBuffer = new byte[categoryNamev1BufferLength];
-                                    for (int j = 0; j < categoryNamev1BufferLength; ++j)
+                                    byteBuffer = new byte[textBufferLength];
+                                    for (int j = 0; j < textBufferLength; ++j)
                                     {
                                         byteBuffer[j] = mateFileBufferstock[++mateFileBufferCut];
                                     }
-                                    amount = Encoding.Unicode.GetString(byteBuffer, 0, categoryNamev1BufferLength);
+                                    amount = Encoding.Unicode.GetString(byteBuffer, 0, textBufferLength);
                                     break;
                                 // Two bits can only hold 0 to 3, so this branch is never taken.
                                 default:
@@ -294,22 +294,22 @@ namespace MoneyMate2.Settings
                             }
 
                             // カテゴリを取得する
-                            categoryNamev2i = mateFileBufferstock[++mateFileBufferCut];
+                            categoryIndex = mateFileBufferstock[++mateFileBufferCut];
                             // With the high bit set, the low seven bits give the byte length of a
                             // category name stored inline. The name is added to the undefined list
                             // unless it is already known.
-                            if ((categoryNamev2i & 0x80) != 0x00)
+                            if ((categoryIndex & 0x80) != 0x00)
                             {
-                                categoryNamev1BufferLength = categoryNamev2i & 0x7F;
+                                textBufferLength = categoryIndex & 0x7F;
 
-                                byteBuffer = new byte[categoryNamev1BufferLength];
-                                for (int j = 0; j < categoryNamev1BufferLength; ++j)
+                                byteBuffer = new byte[textBufferLength];
+                                for (int j = 0; j < textBufferLength; ++j)
                                 {
                                     byteBuffer[j] = mateFileBufferstock[++mateFileBufferCut];
                                 }
-                                categoryNamev2 = Encoding.Unicode.GetString(byteBuffer, 0, categoryNamev1BufferLength);
+                                category = Encoding.Unicode.GetString(byteBuffer, 0, textBufferLength);
 
-                                CategoryLists.AddUndefinedCategoryName(isExpense, categoryNamev2);
+                                CategoryLists.AddUndefinedCategoryName(isExpense, category);
                             }
                             else
                             {
@@ -318,35 +318,35 @@ namespace MoneyMate2.Settings
                                 // and the whole load is reported as UnknownError.
                                 if (isExpense)
                                 {
-                                    categoryNamev2 = _Category.Expense[categoryNamev2i].Name;
+                                    category = _Category.Expense[categoryIndex].Name;
                                 }
                                 else
                                 {
-                                    categoryNamev2 = _Category.Income[categoryNamev2i].Name;
+                                    category = _Category.Income[categoryIndex].Name;
                                 }
                             }
 
                             // メモを取得する
-                            templateMemov2i = mateFileBufferstock[++mateFileBufferCut];
+                            memoIndex = mateFileBufferstock[++mateFileBufferCut];
                             // A value below 0x80 is an index into the memo phrase list. Any other
                             // value means the rest of the entry, up to the end marker, is an
                             // inline UTF-16 memo. In that case the value itself is not used.
-                            if (templateMemov2i < 0x80)
+                            if (memoIndex < 0x80)
                             {
-                                templateMemov2 = _MemoList[templateMemov2i].Name;
+                                memo = _MemoList[memoIndex].Name;
                             }
                             else
                             {
                                 // If the end marker already equals the cursor, this length is zero
                                 // and the memo is an empty string.
-                                int templateMemov2Length = dayInfoBufferCutMax - mateFileBufferCut;
+                                int memoLength = dayInfoBufferCutMax - mateFileBufferCut;
 
-                                byteBuffer = new byte[templateMemov2Length];
-                                for (int j = 0; j < templateMemov2Length; ++j)
+                                byteBuffer = new byte[memoLength];
+                                for (int j = 0; j < memoLength; ++j)
                                 {
                                     byteBuffer[j] = mateFileBufferstock[++mateFileBufferCut];
                                 }
-                                templateMemov2 = Encoding.Unicode.GetString(byteBuffer, 0, templateMemov2Length);
+                                memo = Encoding.Unicode.GetString(byteBuffer, 0, memoLength);
                             }
 
                             // データを挿入する
@@ -356,9 +356,9 @@ namespace MoneyMate2.Settings
                             dayItem.Month = month;
                             dayItem.Day = day;
                             dayItem.IsExpense = isExpense;
-                            dayItem.Category = categoryNamev2;
+                            dayItem.Category = category;
                             dayItem.Amount = decimal.Parse(amount, CultureInfo.InvariantCulture);
-                            dayItem.Memo = templateMemov2;
+                            dayItem.Memo = memo;
 
                             _DayItem.Add(dayItem);
                         }

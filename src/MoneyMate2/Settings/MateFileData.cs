@@ -500,7 +500,7 @@ namespace MoneyMate2.Settings
 
                         // This is the entry's last byte. An inline memo takes every byte from the
                         // cursor up to this point.
-                        int inputtedDataBufferCutMin = inputtedDataBufferCut + inputtedDataLength;
+                        int inputtedDataBufferCutMax = inputtedDataBufferCut + inputtedDataLength;
 
                         // 始め1バイトで、日と収支の別がわかる
                         byte inputtedDataIndexByte = inputtedDataBufferStock[++inputtedDataBufferCut];
@@ -552,13 +552,13 @@ namespace MoneyMate2.Settings
                         }
                         else
                         {
-                            int memoBufferCutFinal = inputtedDataBufferCutMin - inputtedDataBufferCut;
+                            int memoLength = inputtedDataBufferCutMax - inputtedDataBufferCut;
                             // When the entry ends right after the memo flag, the memo stays an
                             // empty string.
-                            if (memoBufferCutFinal != 0)
+                            if (memoLength != 0)
                             {
-                                memo = Encoding.Unicode.GetString(inputtedDataBufferStock, inputtedDataBufferCut + 1, memoBufferCutFinal);
-                                inputtedDataBufferCut += memoBufferCutFinal;
+                                memo = Encoding.Unicode.GetString(inputtedDataBufferStock, inputtedDataBufferCut + 1, memoLength);
+                                inputtedDataBufferCut += memoLength;
                             }
                         }
 

@@ -45,11 +45,11 @@ namespace MoneyMate2.Settings
             private set { _DayItem = value; }
         }
 
-        private CategoryCollection _Category = new CategoryCollection();
+        private CategoryCollection _CategoryLists = new CategoryCollection();
         public CategoryCollection CategoryLists
         {
-            get { return _Category; }
-            private set { _Category = value; }
+            get { return _CategoryLists; }
+            private set { _CategoryLists = value; }
         }
 
         private MemoCollection _MemoList = new MemoCollection();
@@ -142,11 +142,11 @@ namespace MoneyMate2.Settings
                         // All tabs are removed from the name, not only the leading one. Categories
                         // are appended in file order, so their positions become the indexes that
                         // entries refer to below.
-                        _Category.Income.Add(new CategoryCollectionItem(categoryNamev1.Replace("\t", "")));
+                        _CategoryLists.Income.Add(new CategoryCollectionItem(categoryNamev1.Replace("\t", "")));
                     }
                     else
                     {
-                        _Category.Expense.Add(new CategoryCollectionItem(categoryNamev1));
+                        _CategoryLists.Expense.Add(new CategoryCollectionItem(categoryNamev1));
                     }
                 }
 
@@ -318,11 +318,11 @@ namespace MoneyMate2.Settings
                                 // and the whole load is reported as UnknownError.
                                 if (isExpense)
                                 {
-                                    category = _Category.Expense[categoryIndex].Name;
+                                    category = _CategoryLists.Expense[categoryIndex].Name;
                                 }
                                 else
                                 {
-                                    category = _Category.Income[categoryIndex].Name;
+                                    category = _CategoryLists.Income[categoryIndex].Name;
                                 }
                             }
 
@@ -427,7 +427,7 @@ namespace MoneyMate2.Settings
                 {
                     // CategoryCollection.Add ignores a type value it does not recognise, so those
                     // names are dropped.
-                    _Category.Add(categoryContentType, category);
+                    _CategoryLists.Add(categoryContentType, category);
                 }
             }
         }
@@ -521,11 +521,11 @@ namespace MoneyMate2.Settings
                         {   // 定義済み
                             if (isExpense)
                             {
-                                category = _Category.Expense[categoryIndex].Name;
+                                category = _CategoryLists.Expense[categoryIndex].Name;
                             }
                             else
                             {
-                                category = _Category.Income[categoryIndex].Name;
+                                category = _CategoryLists.Income[categoryIndex].Name;
                             }
                         }
                         else

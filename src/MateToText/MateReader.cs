@@ -47,7 +47,7 @@ namespace MateToText
 
             // Every line, including the header, ends with CRLF, so the output always ends with a
             // line break; with no entries only the header is written.
-            return headerText += string.Concat(array);
+            return headerText + string.Concat(array);
         }
     }
 }
